@@ -39,7 +39,7 @@ namespace DataBaseExtractWizard
             this.cbEncodingList.ValueMember = "INDEX";
 
             // 既定値の設定
-            this.cbEncodingList.SelectedValue = System.Text.Encoding.Default.CodePage;
+            this.cbEncodingList.SelectedValue = System.Text.Encoding.Default.CodePage.ToString();
             // The double-quote option only affects export, and import is selected at startup.
             // rbExport_CheckedChanged turns the option back on.
             this.ckDoubleQuote.Enabled = false;
