@@ -54,24 +54,23 @@ namespace DataBaseExtractWizard
                     {
                         Lineteststrs = testString.Replace("\r\n", "\b").Split('\b');
                     }
-                    // The last piece is always skipped; it is empty only when the text ends with
-                    // CRLF.
-                    for (int strLine = 0; strLine < Lineteststrs.Length - 1; strLine++)
+                    // The last piece is skipped only when it is empty, that is when the text ends
+                    // with CRLF.
+                    for (int strLine = 0; strLine < Lineteststrs.Length - (Lineteststrs[Lineteststrs.Length - 1].Length == 0 ? 1 : 0); strLine++)
                     {
                         records = SplitCsvString(Lineteststrs[strLine]);
 
-                        // The first line always supplies the column names, even without a header,
-                        // so every later line is measured against its field count. A repeated name
-                        // makes Columns.Add throw.
+                        // The first line sets the field count that every later line is measured
+                        // against. Only a header gives the column names; without one the DataTable
+                        // names them itself (Column1, Column2...).
                         if (strLine == 0)
                         {
                             for (int count = 0; count < records.Count; count++)
                             {
-                                dataTable.Columns.Add(records[count]);
+                                dataTable.Columns.Add(IsHeaderExist ? records[count] : string.Empty);
                             }
                         }
-                        // Without a header the first line is both the column names and the first
-                        // data row.
+                        // Without a header the first line is also the first data row.
                         if (strLine != 0 || !IsHeaderExist)
                         {
                             DataRow dataRow = dataTable.NewRow();

@@ -157,9 +157,7 @@ namespace DataBaseExtractWizard
             dtResult.Rows.Add("20936", "x-cp20936", "簡体字中国語 (GB2312-80)");
             dtResult.Rows.Add("20949", "x-cp20949", "韓国語 Wansung");
             dtResult.Rows.Add("21027", "x-cp21027", "Ext Alpha Lowercase");
-            // Code page 21866 carries the same display name as 20866. Only INDEX and WEB_NAME
-            // separate them.
-            dtResult.Rows.Add("21866", "koi8-u", "キリル語 (KOI8-R)");
+            dtResult.Rows.Add("21866", "koi8-u", "キリル語 (KOI8-U)");
             dtResult.Rows.Add("28591", "iso-8859-1", "西ヨーロッパ言語 (ISO)");
             dtResult.Rows.Add("28592", "iso-8859-2", "中央ヨーロッパ言語 (ISO)");
             dtResult.Rows.Add("28594", "iso-8859-4", "バルト語 (ISO)");

@@ -61,10 +61,8 @@ namespace DataBaseExtractWizard
         {
             try
             {
-                // When no server is typed or selected, SelectedItem is null and the second check
-                // throws. The NullReferenceException handler below then reports that the list
-                // could not be fetched.
-                if (this.cbServerList.Text.Length == 0 && this.cbServerList.SelectedItem.ToString().Length == 0)
+                // Nothing typed and nothing selected: the server field is empty.
+                if (this.cbServerList.Text.Length == 0 && this.cbServerList.SelectedItem == null)
                 {
                     throw new Exception("SQL Serverが選択されておりません。");
                 }

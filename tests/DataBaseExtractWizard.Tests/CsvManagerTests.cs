@@ -43,6 +43,28 @@ namespace DataBaseExtractWizard.Tests
         }
 
         [Fact]
+        public void KeepsTheLastRecordWhenTheTextDoesNotEndWithCrLf()
+        {
+            string path = WriteCsv("id,name\r\n1,a\r\n2,b", Encoding.UTF8);
+            DataTable dt = new CsvManager().GetDataTableByCsvFile(path, true, 65001);
+
+            Assert.Equal(2, dt.Rows.Count);
+            Assert.Equal("b", dt.Rows[1][1]);
+        }
+
+        [Fact]
+        public void WithoutHeaderRepeatedValuesInTheFirstLineAreRead()
+        {
+            string path = WriteCsv("1,1,x\r\n2,2,y\r\n", Encoding.UTF8);
+            DataTable dt = new CsvManager().GetDataTableByCsvFile(path, false, 65001);
+
+            Assert.Equal(3, dt.Columns.Count);
+            Assert.Equal(2, dt.Rows.Count);
+            Assert.Equal("1", dt.Rows[0][1]);
+            Assert.Equal("y", dt.Rows[1][2]);
+        }
+
+        [Fact]
         public void ReadsShiftJisWithCodePage932()
         {
             Encoding sjis = Encoding.GetEncoding(932);
