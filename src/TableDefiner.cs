@@ -170,8 +170,8 @@ namespace DataBaseExtractWizard
             column4.Name = "DataSize";
             column4.Width = 70;
             // Length stays locked until a type that takes a length is chosen; the handlers unlock
-            // it and turn it white.
-            column4.ReadOnly = true;
+            // it and turn it white. The cells are locked one by one below, because under Mono a
+            // read-only column keeps every cell locked.
             column4.SortMode = DataGridViewColumnSortMode.NotSortable; //クリックしてもソートさせない
 
             this.dataGridView1.Columns.Add(column0);
@@ -191,6 +191,7 @@ namespace DataBaseExtractWizard
 
                 this.dataGridView1.Rows[i].Cells[4].Value = string.Empty;
                 this.dataGridView1.Rows[i].Cells[4].Style.BackColor = Color.LightGray;
+                this.dataGridView1.Rows[i].Cells[4].ReadOnly = true;
             }
         }
 
