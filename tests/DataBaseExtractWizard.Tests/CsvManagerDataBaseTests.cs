@@ -20,13 +20,6 @@ namespace DataBaseExtractWizard.Tests
             this.server = server;
         }
 
-        private static string WriteCsv(string text, Encoding encoding)
-        {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
-            File.WriteAllBytes(path, encoding.GetBytes(text));
-            return path;
-        }
-
         private void CreateItems(string table)
         {
             this.server.Query("CREATE TABLE [" + table + "]([Id] [int]NOT NULL , [Name] [nvarchar](50) , CONSTRAINT [" + table +
@@ -39,8 +32,8 @@ namespace DataBaseExtractWizard.Tests
             CreateItems("ImportItems");
             var csvMngr = new CsvManager();
 
-            csvMngr.InsertCsvData(this.server.ConnectionString, "ImportItems", WriteCsv("Id,Name\r\n1,りんご\r\n2,\r\n", Encoding.UTF8), true, 65001);
-            csvMngr.InsertCsvData(this.server.ConnectionString, "ImportItems", WriteCsv("3,みかん\r\n", Encoding.UTF8), false, 65001);
+            csvMngr.InsertCsvData(this.server.ConnectionString, "ImportItems", CsvManagerTests.WriteCsv("Id,Name\r\n1,りんご\r\n2,\r\n", Encoding.UTF8), true, 65001);
+            csvMngr.InsertCsvData(this.server.ConnectionString, "ImportItems", CsvManagerTests.WriteCsv("3,みかん\r\n", Encoding.UTF8), false, 65001);
 
             DataTable rows = this.server.Query("SELECT * FROM ImportItems ORDER BY Id");
             Assert.Equal(3, rows.Rows.Count);
@@ -48,7 +41,7 @@ namespace DataBaseExtractWizard.Tests
             Assert.Equal("りんご", rows.Rows[0]["Name"]);
             Assert.Equal(DBNull.Value, rows.Rows[1]["Name"]);
             Assert.Equal("みかん", rows.Rows[2]["Name"]);
-            Assert.Throws<SqlException>(() => csvMngr.InsertCsvData(this.server.ConnectionString, "ImportItems", WriteCsv("x,a\r\n", Encoding.UTF8), false, 65001));
+            Assert.Throws<SqlException>(() => csvMngr.InsertCsvData(this.server.ConnectionString, "ImportItems", CsvManagerTests.WriteCsv("x,a\r\n", Encoding.UTF8), false, 65001));
         }
 
         [Fact]
@@ -56,9 +49,9 @@ namespace DataBaseExtractWizard.Tests
         {
             CreateItems("ExportItems");
             var csvMngr = new CsvManager();
-            csvMngr.InsertCsvData(this.server.ConnectionString, "ExportItems", WriteCsv("1,りんご\r\n2,\r\n", Encoding.UTF8), false, 65001);
-            string quoted = WriteCsv(string.Empty, Encoding.UTF8);
-            string plain = WriteCsv(string.Empty, Encoding.UTF8);
+            csvMngr.InsertCsvData(this.server.ConnectionString, "ExportItems", CsvManagerTests.WriteCsv("1,りんご\r\n2,\r\n", Encoding.UTF8), false, 65001);
+            string quoted = CsvManagerTests.WriteCsv(string.Empty, Encoding.UTF8);
+            string plain = CsvManagerTests.WriteCsv(string.Empty, Encoding.UTF8);
 
             csvMngr.OutputCsvFromTable(this.server.ConnectionString, "ExportItems", quoted, true, 932);
             csvMngr.OutputCsvFromTable(this.server.ConnectionString, "ExportItems", plain, false, 932);
@@ -72,7 +65,7 @@ namespace DataBaseExtractWizard.Tests
         public void ImportIntoAMissingTableThrowsNotSupported()
         {
             Assert.Throws<NotSupportedException>(() => new CsvManager().InsertCsvData(
-                this.server.ConnectionString, "NoSuchTable", WriteCsv("Id\r\n1\r\n", Encoding.UTF8), true, 65001));
+                this.server.ConnectionString, "NoSuchTable", CsvManagerTests.WriteCsv("Id\r\n1\r\n", Encoding.UTF8), true, 65001));
         }
     }
 }

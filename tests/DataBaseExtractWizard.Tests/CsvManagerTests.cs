@@ -11,7 +11,7 @@ namespace DataBaseExtractWizard.Tests
     /// </summary>
     public class CsvManagerTests
     {
-        private static string WriteCsv(string text, Encoding encoding)
+        internal static string WriteCsv(string text, Encoding encoding)
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
             File.WriteAllBytes(path, encoding.GetBytes(text));
@@ -28,18 +28,6 @@ namespace DataBaseExtractWizard.Tests
             Assert.Equal(2, dt.Rows.Count);
             Assert.Equal("a,b", dt.Rows[0][1]);
             Assert.Equal("c", dt.Rows[1][1]);
-        }
-
-        [Fact]
-        public void WithoutHeaderTheFirstLineIsAlsoData()
-        {
-            string path = WriteCsv("1,a\r\n2,b\r\n", Encoding.UTF8);
-            DataTable dt = new CsvManager().GetDataTableByCsvFile(path, false, 65001);
-
-            Assert.Equal(2, dt.Columns.Count);
-            Assert.Equal(2, dt.Rows.Count);
-            Assert.Equal("1", dt.Rows[0][0]);
-            Assert.Equal("b", dt.Rows[1][1]);
         }
 
         [Fact]

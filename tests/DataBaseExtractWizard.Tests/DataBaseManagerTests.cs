@@ -19,6 +19,12 @@ namespace DataBaseExtractWizard.Tests
         }
 
         [Fact]
+        public void FindsTheServerThroughTheSqlServerBrowser()
+        {
+            Assert.Contains("localhost", new DataBaseManager().GetSqlServerAboveLAN());
+        }
+
+        [Fact]
         public void ListsDatabasesWithUserAndPasswordAndRefusesAWrongPassword()
         {
             var dbMngr = new DataBaseManager();

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -46,8 +45,7 @@ namespace DataBaseExtractWizard.Tests
         [Fact]
         public void CreatesTheMissingTableFromTheWizardThenImports()
         {
-            string csv = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
-            File.WriteAllText(csv, "Id,Name\r\n1,りんご\r\n2,みかん\r\n", Encoding.UTF8);
+            string csv = CsvManagerTests.WriteCsv("Id,Name\r\n1,りんご\r\n2,みかん\r\n", Encoding.UTF8);
             using (var wizard = new Wizard())
             {
                 wizard.Show();
