@@ -67,8 +67,13 @@ namespace DataBaseExtractWizard.Tests
                 grid[1, 0].Value = true;
                 grid[2, 0].Value = true;
                 grid[3, 0].Value = "int";
+                // 型を選んでから名称を入力し直すと、その型のデータ長が入力できるようになります。
                 grid[3, 1].Value = "nvarchar";
-                grid[4, 1].Value = "50";
+                grid[0, 1].Value = "Name";
+                grid.CurrentCell = grid[4, 1];
+                Assert.True(grid.BeginEdit(false));
+                grid.EditingControl.Text = "50";
+                grid.EndEdit();
                 AnswerNextMessageBox(DialogResult.OK);
                 Find<Button>(definer, "btnExecute").PerformClick();
 
