@@ -169,10 +169,11 @@ namespace SqlServerStandIn
             string databaseName = Field(68).Length == 0 ? "master" : Field(68);
             int requestedPacketSize = BitConverter.ToInt32(payload, 8);
 
+            bool authenticated = userName == this.user && Encoding.Unicode.GetString(secret) == this.password;
             var w = new TokenWriter();
-            if (userName != this.user || Encoding.Unicode.GetString(secret) != this.password || !this.engine.Exists(databaseName))
+            if (!authenticated || !this.engine.Exists(databaseName))
             {
-                if (userName == this.user && Encoding.Unicode.GetString(secret) == this.password)
+                if (authenticated)
                 {
                     w.Error(4060, 11, "Cannot open database \"" + databaseName + "\" requested by the login. The login failed.");
                 }
