@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Text;
 using Microsoft.Data.Sqlite;
@@ -150,7 +151,7 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// LOGIN7: 起動時のユーザーとパスワード、ログインのデータベースを確かめます。
+        /// LOGIN7: 起動時のユーザーとパスワード (統合Windows認証では Kerberos のチケット)、ログインのデータベースを確かめます。
         /// </summary>
         bool Login(byte[] payload)
         {
@@ -170,6 +171,16 @@ namespace SqlServerStandIn
             int requestedPacketSize = BitConverter.ToInt32(payload, 8);
 
             bool authenticated = userName == this.user && Encoding.Unicode.GetString(secret) == this.password;
+            if ((payload[25] & 0x80) != 0)
+            {
+                // 統合Windows認証 (fIntSecurity): SSPI の欄の Kerberos のチケットを KRB5_KTNAME のキータブで確かめます。
+                using (var negotiate = new NegotiateAuthentication(new NegotiateAuthenticationServerOptions()))
+                {
+                    negotiate.GetOutgoingBlob(new ReadOnlySpan<byte>(payload, BitConverter.ToUInt16(payload, 78), BitConverter.ToUInt16(payload, 80)), out NegotiateAuthenticationStatusCode status);
+                    authenticated = status == NegotiateAuthenticationStatusCode.Completed && negotiate.IsAuthenticated;
+                    Console.WriteLine(authenticated ? "統合Windows認証: " + negotiate.RemoteIdentity.Name : "統合Windows認証に失敗しました: " + status);
+                }
+            }
             var w = new TokenWriter();
             if (!authenticated || !this.engine.Exists(databaseName))
             {

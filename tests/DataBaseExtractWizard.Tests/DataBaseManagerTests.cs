@@ -55,5 +55,20 @@ namespace DataBaseExtractWizard.Tests
 
             Assert.Contains("Listed", dbMngr.GetTableListByConnetionString(cnnStr));
         }
+
+        [Fact]
+        public void ListsDatabasesConfirmsADatabaseAndListsItsTablesWithWindowsAuthentication()
+        {
+            Environment.SetEnvironmentVariable("KRB5_CONFIG", this.server.Kerberos["KRB5_CONFIG"]);
+            Environment.SetEnvironmentVariable("KRB5CCNAME", this.server.Kerberos["KRB5CCNAME"]);
+            var dbMngr = new DataBaseManager();
+            string cnnStr;
+
+            Assert.Contains(SqlServerFixture.Database, dbMngr.GetDatabaseByServerName(this.server.Server, "", "", false));
+            Assert.True(dbMngr.GetConnectionString(this.server.Server, SqlServerFixture.Database, "", "", false, out cnnStr));
+            this.server.Query("CREATE TABLE [Kerberos]([a] [int]) ");
+
+            Assert.Contains("Kerberos", dbMngr.GetTableListByConnetionString(cnnStr));
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
@@ -12,6 +13,7 @@ namespace DataBaseExtractWizard.Tests
 {
     /// <summary>
     /// stubs/SqlServer のビルド出力を、専用のデータフォルダと資格情報で起動し、テストの後で止めます。
+    /// 統合Windows認証のために、stubs/Kerberos/realm.sh でデータフォルダの中にレルムを作り、KDC も同じく止めます。
     /// </summary>
     public class SqlServerFixture : IDisposable
     {
@@ -25,6 +27,11 @@ namespace DataBaseExtractWizard.Tests
         public int Port { get; }
 
         /// <summary>
+        /// realm.sh が表示した環境変数 (KRB5_CONFIG, KRB5_KTNAME, KRB5CCNAME)
+        /// </summary>
+        public Dictionary<string, string> Kerberos { get; } = new Dictionary<string, string>();
+
+        /// <summary>
         /// ウィザードの「SQL Server」欄に入れるサーバー名 (127.0.0.1,ポート)
         /// </summary>
         public string Server => "127.0.0.1," + this.Port;
@@ -33,10 +40,7 @@ namespace DataBaseExtractWizard.Tests
 
         public SqlServerFixture()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            this.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            this.Port = FreePort();
 
             // テストのビルド出力 (tests/…/bin/構成/net48) から、同じ構成のスタブの出力を探します。
             var output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
@@ -45,12 +49,28 @@ namespace DataBaseExtractWizard.Tests
             {
                 root = root.Parent;
             }
+            Process realm = Process.Start(new ProcessStartInfo("bash",
+                "\"" + Path.Combine(root.FullName, "stubs", "Kerberos", "realm.sh") + "\" \"" + Path.Combine(this.dataFolder, "kerberos") + "\" " + FreePort() + " " + this.Port)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            });
+            string line;
+            while ((line = realm.StandardOutput.ReadLine()) != null)
+            {
+                this.Kerberos[line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+            }
+            realm.WaitForExit();
+
             string dll = Path.Combine(root.FullName, "stubs", "SqlServer", "bin", output.Parent.Name, "net10.0", "SqlServer.dll");
-            this.process = Process.Start(new ProcessStartInfo("dotnet",
+            var start = new ProcessStartInfo("dotnet",
                 "\"" + dll + "\" --port " + this.Port + " --user " + User + " --password " + Password + " --data \"" + this.dataFolder + "\" --database " + Database)
             {
                 UseShellExecute = false,
-            });
+            };
+            start.EnvironmentVariables["KRB5_CONFIG"] = this.Kerberos["KRB5_CONFIG"];
+            start.EnvironmentVariables["KRB5_KTNAME"] = this.Kerberos["KRB5_KTNAME"];
+            this.process = Process.Start(start);
 
             for (int i = 0; ; i++)
             {
@@ -66,6 +86,15 @@ namespace DataBaseExtractWizard.Tests
                     Thread.Sleep(100);
                 }
             }
+        }
+
+        static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         /// <summary>
@@ -86,6 +115,7 @@ namespace DataBaseExtractWizard.Tests
             SqlConnection.ClearAllPools();
             this.process.Kill();
             this.process.WaitForExit();
+            Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(this.dataFolder, "kerberos", "krb5kdc.pid")).Trim())).Kill();
             Directory.Delete(this.dataFolder, true);
         }
     }
