@@ -34,6 +34,7 @@ namespace DataBaseExtractWizard
                 {
                     TextFieldParser TfPasa = new TextFieldParser(filepath, System.Text.Encoding.GetEncoding(encodingCodePage));
                     string testString = TfPasa.ReadToEnd();
+                    TfPasa.Close();
 
                     // When the text starts with a quote and ends with a quote plus CRLF, only a
                     // CRLF right after a quote ends a record, so a CRLF inside a quoted field
@@ -380,14 +381,22 @@ namespace DataBaseExtractWizard
                     start = i + 1;
 
                 }
-                else if (stringChar == '"' && IsZeroCharacterEnd != false && !IsSkip)
+                else if (stringChar == '"' && IsZeroCharacterEnd != false && !IsSkip && i == start)
                 {
                     // [,]以外が見つかった場合・・・
                     // 置換文字列の始まりだったら...
+                    // A quote opens a quoted field only as the first character of the field;
+                    // elsewhere it is part of an unquoted field.
                     IsZeroCharacter = !IsZeroCharacter;
                     IsZeroCharacterEnd = false;
                     IsSkip = true;
 
+                }
+                else if (IsZeroCharacter && (stringChar.ToString() + csvLine[i + 1]).Equals("\"\""))
+                {
+                    // A doubled quote inside a quoted field is an escaped quote: the second one is
+                    // passed over, so neither closes the field, even before a comma.
+                    i++;
                 }
                 else if ((stringChar.ToString() + csvLine[i + 1]).Equals("\",") && !IsZeroCharacterEnd)
                 {

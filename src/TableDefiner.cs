@@ -402,6 +402,13 @@ namespace DataBaseExtractWizard
             {
                 showMsg = e2.Message;
             }
+            finally
+            {
+                if (cn != null)
+                {
+                    cn.Close();
+                }
+            }
             System.Windows.Forms.MessageBox.Show(showMsg);
             this.Close();
         }
@@ -446,6 +453,7 @@ namespace DataBaseExtractWizard
                         case "binary":
                         case "varbinary":
                         case "float":
+                        case "sysname":
                             this.dataGridView1[e.ColumnIndex + 4, e.RowIndex].ReadOnly = false;
                             this.dataGridView1[e.ColumnIndex + 4, e.RowIndex].Style.BackColor = Color.White;
                             break;

@@ -210,7 +210,8 @@ namespace DataBaseExtractWizard
 
                 if (IsSQLServerAuth)
                 {
-                    ConnectionString += ("User ID=" + UserId + ";Password=" + PassWord + ";");
+                    // The builder quotes a value that holds a separator such as ";".
+                    ConnectionString += (new SqlClient.SqlConnectionStringBuilder { UserID = UserId, Password = PassWord }.ConnectionString + ";");
                 }
                 else
                 {
@@ -373,8 +374,8 @@ namespace DataBaseExtractWizard
 
             if (IsSqlServerAuth)
             {
-                connectionString += "Persist Security Info=True;User ID=";
-                connectionString += userId + ";Password=" + passwd + ";Connection Timeout=1200"; 
+                connectionString += "Persist Security Info=True;";
+                connectionString += new SqlClient.SqlConnectionStringBuilder { UserID = userId, Password = passwd }.ConnectionString + ";Connection Timeout=1200";
             }
             else
             {

@@ -110,6 +110,7 @@ namespace DataBaseExtractWizard
                     // Cancelling the dialog leaves any previously chosen path in place.
                     this.lblFilePath.Text = openFileDialog.FileName;
                 }
+                openFileDialog.Dispose();
             }
             catch (Exception ex)
             {

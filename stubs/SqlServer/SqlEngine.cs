@@ -49,7 +49,7 @@ namespace SqlServerStandIn
         /// <summary>
         /// 保存できる型 (systypes の内容)。数値型はその型で保存し、ほかは文字列で保存します。
         /// </summary>
-        static readonly string[] StoredTypes = { "bigint", "bit", "char", "float", "int", "nchar", "nvarchar", "real", "smallint", "tinyint", "varchar" };
+        static readonly string[] StoredTypes = { "bigint", "bit", "char", "float", "int", "nchar", "nvarchar", "real", "smallint", "sysname", "tinyint", "varchar" };
 
         /// <summary>
         /// 型ごとの sp_help の Length, Prec, Scale

@@ -21,13 +21,16 @@ namespace DataBaseExtractWizard.Tests
         [Fact]
         public void ReadsHeaderAsColumnNamesAndQuotedCommaAsOneField()
         {
-            string path = WriteCsv("id,name\r\n1,\"a,b\"\r\n2,c\r\n", Encoding.UTF8);
+            string path = WriteCsv("id,name\r\n1,\"a,b\"\r\n2,c\r\n3,\"x\"\",y\"\r\n4,5\"inch\r\n", Encoding.UTF8);
             DataTable dt = new CsvManager().GetDataTableByCsvFile(path, true, 65001);
 
             Assert.Equal(new[] { "id", "name" }, new[] { dt.Columns[0].ColumnName, dt.Columns[1].ColumnName });
-            Assert.Equal(2, dt.Rows.Count);
+            Assert.Equal(4, dt.Rows.Count);
             Assert.Equal("a,b", dt.Rows[0][1]);
             Assert.Equal("c", dt.Rows[1][1]);
+            // 「""」の後のカンマは括りの中、括りの無い欄の「"」は欄の文字です。
+            Assert.Equal("x\"\",y", dt.Rows[2][1]);
+            Assert.Equal("5\"inch", dt.Rows[3][1]);
         }
 
         [Fact]

@@ -18,7 +18,10 @@ namespace DataBaseExtractWizard.Tests
     public class SqlServerFixture : IDisposable
     {
         public const string User = "wizard";
-        public const string Password = "Wiz@rd-pass";
+        /// <summary>
+        /// 接続文字列の区切り文字 (;) を含むパスワード
+        /// </summary>
+        public const string Password = "Wiz@rd;pass";
         public const string Database = "Sales";
 
         private readonly Process process;
@@ -36,7 +39,7 @@ namespace DataBaseExtractWizard.Tests
         /// </summary>
         public string Server => "127.0.0.1," + this.Port;
 
-        public string ConnectionString => "Data Source=" + this.Server + ";Initial Catalog=" + Database + ";User ID=" + User + ";Password=" + Password + ";";
+        public string ConnectionString => new SqlConnectionStringBuilder { DataSource = this.Server, InitialCatalog = Database, UserID = User, Password = Password }.ConnectionString;
 
         public SqlServerFixture()
         {
