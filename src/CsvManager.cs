@@ -26,40 +26,40 @@ namespace DataBaseExtractWizard
             // line. An empty path returns a table with no columns and no rows.
             DataTable dataTable = new DataTable();
             List<string> records = new List<string>();
-            string[] Lineteststrs = null;
+            string[] lines = null;
 
             if (filepath.Length > 0)
             {
                 try
                 {
-                    TextFieldParser TfPasa = new TextFieldParser(filepath, System.Text.Encoding.GetEncoding(encodingCodePage));
-                    string testString = TfPasa.ReadToEnd();
-                    TfPasa.Close();
+                    TextFieldParser parser = new TextFieldParser(filepath, System.Text.Encoding.GetEncoding(encodingCodePage));
+                    string csvText = parser.ReadToEnd();
+                    parser.Close();
 
                     // When the text starts with a quote and ends with a quote plus CRLF, only a
                     // CRLF right after a quote ends a record, so a CRLF inside a quoted field
                     // stays in that field.
-                    if (testString.StartsWith("\"") && testString.EndsWith("\"\r\n"))
+                    if (csvText.StartsWith("\"") && csvText.EndsWith("\"\r\n"))
                     {
                         // The closing quote is taken away with the CRLF and added back below. The
                         // empty piece after the final CRLF gets nothing. Example:
                         // "\"a\",\"b\"\r\n" splits into "\"a\",\"b" and "", and the first becomes
                         // "\"a\",\"b\"".
-                        Lineteststrs = testString.Replace("\"\r\n", "\b").Split('\b');
-                        for (int idx = 0; idx < Lineteststrs.Length - 1; idx++)
+                        lines = csvText.Replace("\"\r\n", "\b").Split('\b');
+                        for (int idx = 0; idx < lines.Length - 1; idx++)
                         {
-                            Lineteststrs[idx] += "\"";
+                            lines[idx] += "\"";
                         }
                     }
                     else
                     {
-                        Lineteststrs = testString.Replace("\r\n", "\b").Split('\b');
+                        lines = csvText.Replace("\r\n", "\b").Split('\b');
                     }
                     // The last piece is skipped only when it is empty, that is when the text ends
                     // with CRLF.
-                    for (int strLine = 0; strLine < Lineteststrs.Length - (Lineteststrs[Lineteststrs.Length - 1].Length == 0 ? 1 : 0); strLine++)
+                    for (int strLine = 0; strLine < lines.Length - (lines[lines.Length - 1].Length == 0 ? 1 : 0); strLine++)
                     {
-                        records = SplitCsvString(Lineteststrs[strLine]);
+                        records = SplitCsvString(lines[strLine]);
 
                         // The first line sets the field count that every later line is measured
                         // against. Only a header gives the column names; without one the DataTable
@@ -90,8 +90,7 @@ namespace DataBaseExtractWizard
                 }
                 catch (System.IndexOutOfRangeException)
                 {
-                    Exception e = new Exception("csvファイルのフォーマットに誤りがあります。");
-                    throw e;
+                    throw new Exception("csvファイルのフォーマットに誤りがあります。");
                 }
                 catch (Exception e)
                 {
@@ -117,7 +116,6 @@ namespace DataBaseExtractWizard
             {
                 throw e;
             }
-            string sql = string.Empty;
 
             System.Data.SqlClient.SqlConnection dbcon = new System.Data.SqlClient.SqlConnection(connectionString);
             System.Data.SqlClient.SqlCommand dbCommand = new System.Data.SqlClient.SqlCommand();
@@ -244,9 +242,8 @@ namespace DataBaseExtractWizard
             }
 
             System.IO.StreamWriter sw = new System.IO.StreamWriter(new System.IO.FileStream(filepath, System.IO.FileMode.Append), System.Text.Encoding.GetEncoding(EncodingCodePage));
-            string sql = string.Empty;
-            string record0 = string.Empty;
-            string record1 = string.Empty;
+            string headerRecord = string.Empty;
+            string rowRecord = string.Empty;
             System.Data.SqlClient.SqlConnection dbcon = new System.Data.SqlClient.SqlConnection(connectionString);
 
             try
@@ -264,24 +261,24 @@ namespace DataBaseExtractWizard
                 foreach (DataRow dr in myDataSet.Tables[1].Rows)
                 {
                     if (IsDoubleQuote)
-                        record0 += "\"";
+                        headerRecord += "\"";
 
-                    record0 += dr[0].ToString();
+                    headerRecord += dr[0].ToString();
 
                     if (IsDoubleQuote)
-                        record0 += "\"";
+                        headerRecord += "\"";
 
-                    record0 += ",";
+                    headerRecord += ",";
                 }
                 // Removes the comma after the last name; a table with no columns gives a bare
                 // CRLF.
-                if (record0.Length > 0)
+                if (headerRecord.Length > 0)
                 {
-                    record0 = record0.Substring(0, record0.Length - 1);
+                    headerRecord = headerRecord.Substring(0, headerRecord.Length - 1);
                 }
-                record0 += "\r\n";
+                headerRecord += "\r\n";
 
-                sw.Write(record0);
+                sw.Write(headerRecord);
 
                 DataSet myDataSet2 = new DataSet();
                 System.Data.SqlClient.SqlCommand myCommand2 = new System.Data.SqlClient.SqlCommand("SELECT * FROM " + tableName + " WITH (NOLOCK) ", dbcon);
@@ -290,28 +287,28 @@ namespace DataBaseExtractWizard
 
                 foreach (DataRow dr in myDataSet2.Tables[0].Rows)
                 {
-                    record1 = string.Empty;
+                    rowRecord = string.Empty;
                     for (int i = 0; i < myDataSet2.Tables[0].Columns.Count; i++)
                     {
                         if (IsDoubleQuote)
-                            record1 += "\"";
+                            rowRecord += "\"";
 
                         // A DBNull value is written as an empty string.
-                        record1 += dr[i].ToString();
+                        rowRecord += dr[i].ToString();
 
                         if (IsDoubleQuote)
-                            record1 += "\"";
+                            rowRecord += "\"";
 
-                        record1 += ",";
+                        rowRecord += ",";
                     }
 
-                    if (record1.Length > 0)
+                    if (rowRecord.Length > 0)
                     {
-                        record1 = record1.Substring(0, record1.Length - 1);
+                        rowRecord = rowRecord.Substring(0, rowRecord.Length - 1);
                     }
-                    record1 += "\r\n";
+                    rowRecord += "\r\n";
 
-                    sw.Write(record1);
+                    sw.Write(rowRecord);
                 }
             }
             catch (Exception e)
@@ -348,8 +345,8 @@ namespace DataBaseExtractWizard
             // csvLineをsplitするとおかしくなるので独自で作る...
             int start = 0;
             char stringChar = '\0';                   // 比較する文字
-            bool IsZeroCharacter = false;       // 文字列の括り「"」の中にいる場合「true」
-            bool IsZeroCharacterEnd = true;     // 文字列の括り「"」が閉じている場合「true」
+            bool IsInQuotes = false;    // 文字列の括り「"」の中にいる場合「true」
+            bool IsQuoteClosed = true;  // 文字列の括り「"」が閉じている場合「true」
             bool IsSkip = false;
 
             // 戻り値用
@@ -368,7 +365,7 @@ namespace DataBaseExtractWizard
                 stringChar = csvLine[i];
 
                 // 文字列の括り外で，[,]が見つかった場合，[,]で区切る
-                if (!IsZeroCharacter && stringChar == ',')
+                if (!IsInQuotes && stringChar == ',')
                 {
                     str = csvLine.Substring(start, i - start);
                     // Only the outer pair of quotes is removed; doubled quotes inside stay
@@ -381,32 +378,32 @@ namespace DataBaseExtractWizard
                     start = i + 1;
 
                 }
-                else if (stringChar == '"' && IsZeroCharacterEnd != false && !IsSkip && i == start)
+                else if (stringChar == '"' && IsQuoteClosed != false && !IsSkip && i == start)
                 {
                     // [,]以外が見つかった場合・・・
                     // 置換文字列の始まりだったら...
                     // A quote opens a quoted field only as the first character of the field;
                     // elsewhere it is part of an unquoted field.
-                    IsZeroCharacter = !IsZeroCharacter;
-                    IsZeroCharacterEnd = false;
+                    IsInQuotes = !IsInQuotes;
+                    IsQuoteClosed = false;
                     IsSkip = true;
 
                 }
-                else if (IsZeroCharacter && (stringChar.ToString() + csvLine[i + 1]).Equals("\"\""))
+                else if (IsInQuotes && (stringChar.ToString() + csvLine[i + 1]).Equals("\"\""))
                 {
                     // A doubled quote inside a quoted field is an escaped quote: the second one is
                     // passed over, so neither closes the field, even before a comma.
                     i++;
                 }
-                else if ((stringChar.ToString() + csvLine[i + 1]).Equals("\",") && !IsZeroCharacterEnd)
+                else if ((stringChar.ToString() + csvLine[i + 1]).Equals("\",") && !IsQuoteClosed)
                 {
                     // 置換文字列の終わりだったら...
                     if (IsSkip)
                     {
                         // A quote closes a quoted field only when a comma follows it, so a quote
                         // followed by anything else stays part of the field.
-                        IsZeroCharacter = !IsZeroCharacter;
-                        IsZeroCharacterEnd = true;
+                        IsInQuotes = !IsInQuotes;
+                        IsQuoteClosed = true;
                         IsSkip = false;
 
                     }
