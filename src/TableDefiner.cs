@@ -136,7 +136,7 @@ namespace DataBaseExtractWizard
 
             // データグリッドのデザインを作る
             DataGridViewTextBoxColumn column0 = new DataGridViewTextBoxColumn();
-            column0.HeaderText = "カラム名称"; ;
+            column0.HeaderText = "カラム名称";
             column0.Name = "ColumnName";
             column0.Width = 200;
             column0.SortMode = DataGridViewColumnSortMode.NotSortable; //クリックしてもソートさせない
@@ -187,7 +187,7 @@ namespace DataBaseExtractWizard
                 // empty length, so the length check in btnExecute_Click finds a string on these
                 // rows.
                 this.dataGridView1.Rows.Add();
-                this.dataGridView1.Rows[i].Cells[0].Value = this.iDt.Columns[i].ColumnName.ToString();
+                this.dataGridView1.Rows[i].Cells[0].Value = this.iDt.Columns[i].ColumnName;
 
                 this.dataGridView1.Rows[i].Cells[4].Value = string.Empty;
                 this.dataGridView1.Rows[i].Cells[4].Style.BackColor = Color.LightGray;
@@ -220,14 +220,13 @@ namespace DataBaseExtractWizard
             // Validates every row, asks about a missing primary key, then builds and runs one
             // CREATE TABLE statement. The dialog closes after the result message, whether or not
             // the statement succeeded.
-            StringBuilder insertSQL = new StringBuilder();
+            StringBuilder createTableSQL = new StringBuilder();
             StringBuilder primaryKeySQL = new StringBuilder();
-            DataGridViewRow dgvRow = new DataGridViewRow();
+            DataGridViewRow dgvRow;
             SqlConnection cn = null;
             SqlCommand cmd = null;
             int count = 0;
             string showMsg = string.Empty;
-            DataTable dt = new DataTable();
             // Closing brackets are doubled so the name can sit inside [ ]. Example: a]b becomes
             // [a]]b].
             string tableName = this.iTableName == null ? string.Empty : this.iTableName.Replace("]", "]]");
@@ -253,15 +252,13 @@ namespace DataBaseExtractWizard
                                 if (row.Cells[3].Value == null || row.Cells[3].Value.ToString().Length == 0)
                                 {
                                     // データ型が指定されていなかったらエラー
-                                    Exception e2 = new Exception("カラム名称を入力した場合はデータ型を指定して下さい。");
-                                    throw e2;
+                                    throw new Exception("カラム名称を入力した場合はデータ型を指定して下さい。");
                                 }
                             }
                             else
                             {
                                 // データ型だけが指定されている場合はエラー
-                                Exception e2 = new Exception("データ型を指定した場合はカラム名称を入力して下さい。");
-                                throw e2;
+                                throw new Exception("データ型を指定した場合はカラム名称を入力して下さい。");
                             }
 
                             // データ長が入力されている場合はその形式をチェックする
@@ -307,9 +304,9 @@ namespace DataBaseExtractWizard
                 }
             }
 
-            insertSQL.Append("CREATE TABLE [");
-            insertSQL.Append(tableName);
-            insertSQL.Append("](");
+            createTableSQL.Append("CREATE TABLE [");
+            createTableSQL.Append(tableName);
+            createTableSQL.Append("](");
 
             // Count - 1 leaves out the trailing new row of the grid.
             for (int i = 0; i < (dataGridView1.Rows.Count - 1); i++)
@@ -318,11 +315,11 @@ namespace DataBaseExtractWizard
 
                 if (dgvRow.Cells[0].Value != null)
                 {
-                    insertSQL.Append("[");
-                    insertSQL.Append(dgvRow.Cells[0].Value.ToString().Replace("]", "]]"));
-                    insertSQL.Append("] [");
-                    insertSQL.Append(dgvRow.Cells[3].Value.ToString().Replace("]", "]]"));
-                    insertSQL.Append("]");
+                    createTableSQL.Append("[");
+                    createTableSQL.Append(dgvRow.Cells[0].Value.ToString().Replace("]", "]]"));
+                    createTableSQL.Append("] [");
+                    createTableSQL.Append(dgvRow.Cells[3].Value.ToString().Replace("]", "]]"));
+                    createTableSQL.Append("]");
 
                     // Only these types get "(length)" after the type. Example: nvarchar with 50
                     // gives [nvarchar](50), and varchar with max gives [varchar](max).
@@ -335,9 +332,9 @@ namespace DataBaseExtractWizard
                         case "nchar":
                         case "nvarchar":
                         case "float":
-                            insertSQL.Append("(");
-                            insertSQL.Append(dgvRow.Cells[4].Value.ToString());
-                            insertSQL.Append(") ");
+                            createTableSQL.Append("(");
+                            createTableSQL.Append(dgvRow.Cells[4].Value.ToString());
+                            createTableSQL.Append(") ");
                             break;
                         default:
                             break;
@@ -345,11 +342,11 @@ namespace DataBaseExtractWizard
 
                     if (dgvRow.Cells[2].Value != null && (bool)dgvRow.Cells[2].Value)
                     {
-                        insertSQL.Append("NOT NULL ");
+                        createTableSQL.Append("NOT NULL ");
                     }
 
                     // Every column ends with ", "; the last one is removed after the loop.
-                    insertSQL.Append(", ");
+                    createTableSQL.Append(", ");
 
                     // Key columns are collected in grid order, which becomes the column order of
                     // the key.
@@ -364,26 +361,26 @@ namespace DataBaseExtractWizard
 
             // Drops the ", " after the last column. Example: "CREATE TABLE [T]([Id] [int]NOT NULL
             // , " becomes "CREATE TABLE [T]([Id] [int]NOT NULL ".
-            insertSQL = insertSQL.Remove(insertSQL.Length - 2, 2);
+            createTableSQL = createTableSQL.Remove(createTableSQL.Length - 2, 2);
 
             if (IsPrimaryKey)
             {
                 // Removes the ", " after the last ASC, leaving "[Id] ASC ".
                 primaryKeySQL = primaryKeySQL.Remove(primaryKeySQL.Length - 2, 2);
-                insertSQL.Append(", CONSTRAINT [");
-                insertSQL.Append(tableName);
+                createTableSQL.Append(", CONSTRAINT [");
+                createTableSQL.Append(tableName);
                 // The constraint name is the table name plus _P, with the brackets already
                 // doubled. Example: Orders gives [Orders_P].
-                insertSQL.Append("_P] PRIMARY KEY CLUSTERED ( ");
-                insertSQL.Append(primaryKeySQL.ToString());
-                insertSQL.Append(") WITH (IGNORE_DUP_KEY = OFF) ON [PRIMARY] ");
+                createTableSQL.Append("_P] PRIMARY KEY CLUSTERED ( ");
+                createTableSQL.Append(primaryKeySQL.ToString());
+                createTableSQL.Append(") WITH (IGNORE_DUP_KEY = OFF) ON [PRIMARY] ");
                 // Closes the column list opened after the table name; the else branch closes it
                 // when there is no key.
-                insertSQL.Append(") ON [PRIMARY] ");
+                createTableSQL.Append(") ON [PRIMARY] ");
             }
             else
             {
-                insertSQL.Append(") ");
+                createTableSQL.Append(") ");
             }
 
             // テーブル作成
@@ -392,7 +389,7 @@ namespace DataBaseExtractWizard
                 cn = new SqlConnection(this.iConectionString);
                 cn.Open();
 
-                cmd = new SqlCommand(insertSQL.ToString(), cn);
+                cmd = new SqlCommand(createTableSQL.ToString(), cn);
                 cmd.ExecuteNonQuery();
 
                 showMsg = "完了しました。";
