@@ -207,7 +207,7 @@ namespace DataBaseExtractWizard
                 rdr = sql.ExecuteReader();
                 while (rdr.Read())
                 {
-                    lstDb.Add(rdr.GetString(0).ToString());
+                    lstDb.Add(rdr.GetString(0));
                 }
             }
             catch (Exception ex)

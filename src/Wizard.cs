@@ -274,8 +274,8 @@ namespace DataBaseExtractWizard
         private void rbExport_CheckedChanged(object sender, EventArgs e)
         {
             // 入力制御
-            this.btnPreView.Enabled = this.rbExport.Checked ? false : true;
-            this.ckDoubleQuote.Enabled = this.rbExport.Checked ? true : false;
+            this.btnPreView.Enabled = !this.rbExport.Checked;
+            this.ckDoubleQuote.Enabled = this.rbExport.Checked;
         }
 
         private void btnExecute_Click(object sender, EventArgs e)
