@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
-using System.Windows.Forms;
 using SqlClient = System.Data.SqlClient;
 
 namespace DataBaseExtractWizard
